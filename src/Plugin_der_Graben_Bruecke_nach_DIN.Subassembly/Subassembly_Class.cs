@@ -37,9 +37,9 @@ namespace Subassembly
                 // if template file exists, we need to check if it's updated 
                 if (File.Exists(templateFile))
                 {
-                    DateTime dateTime1 = File.GetLastWriteTime(proxyDllFile);
-                    DateTime dateTime2 = File.GetLastWriteTime(templateFile);
-                    if (dateTime1 < dateTime2)
+                    DateTime proxyDllWriteTime = File.GetLastWriteTime(proxyDllFile);
+                    DateTime templateWriteTime = File.GetLastWriteTime(templateFile);
+                    if (proxyDllWriteTime < templateWriteTime)
                     {
                         needRegenerate = true;
                     }
