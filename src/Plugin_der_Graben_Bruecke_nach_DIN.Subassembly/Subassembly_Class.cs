@@ -61,11 +61,7 @@ namespace Subassembly
                 codeContents = codeContents.Replace("%Version_Proxy%", "13.0.613.0");
 
                 // reference dll
-                string assemblyFile1 = "System.Windows.Forms.dll";
-                string assemblyFile2 = "Microsoft.CSharp.dll";
-                string assemblyFile3 = "System.dll";
-
-                string[] assemblyFiles = new string[] { assemblyFile1, assemblyFile2, assemblyFile3 };
+                string[] assemblyFiles = new string[] { "System.Windows.Forms.dll", "Microsoft.CSharp.dll", "System.dll" };
 
                 // 4. generate dll
                 // clear the dll first if exists
@@ -97,8 +93,7 @@ namespace Subassembly
                 _GetOutputParametersMethod = classType.GetMethod("GetOutputParameters");
 
                 // create proxy object instance
-                object dllObject = Activator.CreateInstance(classType);
-                _subassemblyProxy = dllObject;
+                _subassemblyProxy = Activator.CreateInstance(classType);
             }
             catch (Exception)
             {
